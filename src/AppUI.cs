@@ -539,6 +539,7 @@ public class AppUI : MonoBehaviour
         Vector2 pos = UtilsUI.getTouchPos();
         Vector2 ppos = new Vector2(pos.x, pos.y);
         ppos.y = Screen.height - ppos.y;
+        pos = ppos;
         // getTouchPos returns -1 coordinates when there is no event. Each point is flipped to GUI
         // (top-left) space for the Rect.Contains tests.
         Vector2 posDown = UtilsUI.getTouchPos("down");
