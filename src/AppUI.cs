@@ -836,7 +836,13 @@ public class AppUI : MonoBehaviour
 
                 // The count passed is the number of Color elements, each holding four floats, not
                 // a byte count.
-                doPrintImage(currentPageNumber, pinnedArray.AddrOfPinnedObject(), colors.Length, width2, height2);
+                Printing printing = new Printing();
+                printing.pageNum = currentPageNumber;
+                printing.imageColors = pinnedArray.AddrOfPinnedObject();
+                printing.imageBytesCount = colors.Length;
+                printing.imageWidth = width2;
+                printing.imageHeight = height2;
+                printing.doPrint();
             }
         }
         catch (System.Exception)
