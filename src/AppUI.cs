@@ -513,7 +513,8 @@ public class AppUI : MonoBehaviour
     {
         if (color1.r.ToString("F3") == selectedColorObj.r.ToString("F3")
             && color1.g.ToString("F3") == selectedColorObj.g.ToString("F3")
-            && color1.b.ToString("F3") == selectedColorObj.b.ToString("F3"))
+            && color1.b.ToString("F3") == selectedColorObj.b.ToString("F3")
+            && color1.a.ToString("F3") == selectedColorObj.a.ToString("F3"))
         {
             return true;
         }

@@ -68,7 +68,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Colour_TheChosenSwatchIsWhatTheNextFillPaints_APressReleasedElsewhereChoosesNone()
+    public void Colour_TheChosenSwatchIsWhatTheNextFillPaints_BlackOnABlankRegionToo_APressReleasedElsewhereChoosesNone()
     {
         using Game game = new Game(art: Game.TwoRegionPage());
         game.Run("key Return");
@@ -77,6 +77,12 @@ public class JobTests
         game.Run("click 300 384", "wait 10");
 
         Game.AssertColor(Slot9R, Slot9G, Slot9B, 1, game.SavedPicture(1).GetPixel(100, 300));
+
+        // Palette 4's first swatch is pure black: it paints a blank (clear) region, once.
+        game.Run("click 396 44", "click 45 141");
+        Assert.True(Filled(game.Run("click 700 384", "wait 10")));
+        Game.AssertColor(0, 0, 0, 1, game.SavedPicture(1).GetPixel(700, 300));
+        Assert.False(Filled(game.Run("click 700 384", "wait 5")));
     }
 
     [Fact]
