@@ -715,8 +715,8 @@ public class AppUI : MonoBehaviour
 
             // skipUIButtonSelection is set when a press began outside every UI button. It stops a
             // drag from a fill tap onto a button from arming that button, until the release resets
-            // it.
-            if (mainButtonsDisabled() || skipUIButtonSelection)
+            // it. A running fill is handled below, where quit stays selectable.
+            if (popupUIComp.isPopupVisible() || skipUIButtonSelection)
             {
                 // main buttons disabled
                 buttonImg = uiButtons[i];
@@ -789,10 +789,11 @@ public class AppUI : MonoBehaviour
     /// This renders the main camera off-screen at screen size and reads back only the visible page
     /// area. The pixels are then pinned and passed to the native print library with the page
     /// number. Nothing is done on devices. Any exception is swallowed, so a missing native library
-    /// never crashes the UI.
+    /// never crashes the UI; the pinned pixels are freed either way.
     /// </summary>
     private void doPrintZoom()
     {
+        GCHandle pinnedArray = new GCHandle();
         try
         {
             if (Settings.isDesktopPlatform())
@@ -830,8 +831,9 @@ public class AppUI : MonoBehaviour
                 Destroy(rt);
 
                 Color[] colors = tex.GetPixels();
+                Destroy(tex);
 
-                GCHandle pinnedArray = GCHandle.Alloc(colors, GCHandleType.Pinned);
+                pinnedArray = GCHandle.Alloc(colors, GCHandleType.Pinned);
 
                 Debug.Log("Send image to printer");
 
@@ -848,6 +850,13 @@ public class AppUI : MonoBehaviour
         }
         catch (System.Exception)
         {
+        }
+        finally
+        {
+            if (pinnedArray.IsAllocated)
+            {
+                pinnedArray.Free();
+            }
         }
     }
 

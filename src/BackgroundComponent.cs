@@ -51,7 +51,9 @@ public class BackgroundComponent : MonoBehaviour {
 		}
 		else {		
 
-			// A fresh texture per switch, so the previous page's texture is never drawn into.
+			// A fresh texture per switch, so the previous page's texture is never drawn into; the
+			// previous one is destroyed, as nothing else holds it.
+			Destroy(mesh.materials[1].mainTexture);
 			Texture2D standartTexture = new Texture2D(Settings.pageWidth, Settings.pageHeight, TextureFormat.ARGB32, false);
 			mesh.materials[1].mainTexture = standartTexture;
 

@@ -403,5 +403,9 @@ public class PageZoomController : MonoBehaviour {
 			pageScrollMode = false;
 			psTouchMoved = false;
 		}
+		// A pinch moves the camera, so the finger left after it takes a new start point.
+		else if(Input.touches.Length > 1) {
+			psTouchMoved = false;
+		}
 	}
 }

@@ -50,7 +50,7 @@ public class UtilsUI : MonoBehaviour {
 			if(touch.phase == TouchPhase.Began) {
 				touchState = "down";
 			}
-			else if(touch.phase == TouchPhase.Ended) {
+			else if(touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
 				touchState = "up";
 			}
 		}

@@ -175,6 +175,11 @@ public class JobTests
                 Assert.StartsWith("P6\n844 588\n255\n", System.Text.Encoding.ASCII.GetString(ppm, 0, 15));
                 Assert.Equal(15 + 844 * 588 * 3, ppm.Length);
             }
+
+            // The pixels handed over (8 MB a print) are let go once the print is done.
+            long before = GC.GetTotalMemory(true);
+            game.Run("key P", "key P", "key P");
+            Assert.InRange(GC.GetTotalMemory(true) - before, long.MinValue, 4000000);
         }
         finally
         {
@@ -206,6 +211,13 @@ public class JobTests
         Vector3 camera = Camera.main.transform.position;
         Assert.True(camera.x > 0);
         Assert.Equal(pageRight, camera.x + (936 / 1024f - 0.5f) * cameraWidth, 2);
+
+        // Scroll, pinch, lift one finger: the one left drags on from where the pinch put the camera
+        // (its first move takes the new start point).
+        game.Run("touch 300 384", "touch 310 384", "touch 710 384", "touch 710 384 810 384", "touch 510 384 910 384", "touch 510 384");
+        Vector3 pinched = Camera.main.transform.position;
+        game.Run("touch 500 384", "touch 490 384");
+        Assert.Equal(pinched.x + 10 / 1024f * 2 * Camera.main.orthographicSize * 1024 / 768f, Camera.main.transform.position.x, 2);
     }
 
     [Fact]
