@@ -89,13 +89,13 @@ public class PageZoomController : MonoBehaviour {
 			cameraPos.y = Mathf.Lerp(zoomAnimCameraStartPos.y, zoomAnimCameraEndPos.y, val);
 			cameraPos.z = zoomAnimCameraStartPos.z;			
 
-			float orhoSize = Mathf.Lerp(zoomAnimCameraStartOSize, zoomAnimCameraEndOSize, val);
+			float orthoSize = Mathf.Lerp(zoomAnimCameraStartOSize, zoomAnimCameraEndOSize, val);
 			
 			// Clamps every frame, so the animation never shows past the page edges.
-			cameraPos = checkCameraPosition(cameraPos, orhoSize);
+			cameraPos = checkCameraPosition(cameraPos, orthoSize);
 			
 			Camera.main.transform.position = cameraPos;
-			Camera.main.orthographicSize = orhoSize;
+			Camera.main.orthographicSize = orthoSize;
 			
 			if(Time.realtimeSinceStartup > (zoomAnimStartTime+Settings.zoomAnimDuration)) {
 				
@@ -110,13 +110,13 @@ public class PageZoomController : MonoBehaviour {
 			return;
 		}
 		
-		Texture2D[] tmpButtons;
+		Texture2D[] zoomButtons;
 		
 		if(zoomInButton == true) {
-			tmpButtons = zoomInButtons;
+			zoomButtons = zoomInButtons;
 		}
 		else {
-			tmpButtons = zoomOutButtons;
+			zoomButtons = zoomOutButtons;
 		}
 		
 		// Touch end
@@ -142,17 +142,17 @@ public class PageZoomController : MonoBehaviour {
 		
 		// Buttons
 		if(appUIComp.mainButtonsDisabled() == true || skipUIButtonSelection == true) {
-			GUI.DrawTexture(zoomButtonPosition, tmpButtons[0]);
+			GUI.DrawTexture(zoomButtonPosition, zoomButtons[0]);
 		}
 		else {
 			if(zoomButtonPosition.Contains(touchPos) == true) {
-				GUI.DrawTexture(zoomButtonPosition, tmpButtons[1]);
+				GUI.DrawTexture(zoomButtonPosition, zoomButtons[1]);
 				
 				selectedUIButton = true;
 				selectedUIButtonMouseOver = true;
 			}
 			else {
-				GUI.DrawTexture(zoomButtonPosition, tmpButtons[0]);
+				GUI.DrawTexture(zoomButtonPosition, zoomButtons[0]);
 				
 				selectedUIButtonMouseOver = false;
 			}
@@ -226,28 +226,28 @@ public class PageZoomController : MonoBehaviour {
 		float cameraHeight = cameraOrthographicSize*2;
 		float cameraWidth = cameraHeight * ((float)Screen.width/(float)Screen.height);
 
-		float tmpHeight = ((float)pageRect.y / (float)Screen.height)*cameraHeight;
-		float tmpHeight2 = ((float)(Screen.height-pageRect.y-pageRect.height) / (float)Screen.height)*cameraHeight;
-		float tmpWidth = ((float)(Screen.width-pageRect.x-pageRect.width) / (float)Screen.width)*cameraWidth;
-		float tmpWidth2 = ((float)pageRect.x / (float)Screen.width)*cameraWidth;
+		float topMargin = (pageRect.y / Screen.height)*cameraHeight;
+		float bottomMargin = ((Screen.height-pageRect.y-pageRect.height) / Screen.height)*cameraHeight;
+		float rightMargin = ((Screen.width-pageRect.x-pageRect.width) / Screen.width)*cameraWidth;
+		float leftMargin = (pageRect.x / Screen.width)*cameraWidth;
 		
-		float bgWidth = backgroundObj.transform.localScale.x*5f;
-		float bgHeight = backgroundObj.transform.localScale.z*5f;
+		float bgRightSide = backgroundObj.transform.localScale.x*5f;
+		float bgTopSide = backgroundObj.transform.localScale.z*5f;
 		
 		float bgLeftSide = -backgroundObj.transform.localScale.x*5f;
 		float bgBottomSide = -backgroundObj.transform.localScale.z*5f;
 
-		if(cameraPosition.y+cameraHeight/2f-tmpHeight > bgHeight) {
-			cameraPosition.y = bgHeight - (cameraHeight/2f-tmpHeight);
+		if(cameraPosition.y+cameraHeight/2f-topMargin > bgTopSide) {
+			cameraPosition.y = bgTopSide - (cameraHeight/2f-topMargin);
 		}
-		if(cameraPosition.y-cameraHeight/2f+tmpHeight2 < bgBottomSide) {
-			cameraPosition.y = bgBottomSide - (-cameraHeight/2f+tmpHeight2);
+		if(cameraPosition.y-cameraHeight/2f+bottomMargin < bgBottomSide) {
+			cameraPosition.y = bgBottomSide - (-cameraHeight/2f+bottomMargin);
 		}
-		if(cameraPosition.x+cameraWidth/2f-tmpWidth > bgWidth) {
-			cameraPosition.x = bgWidth - (cameraWidth/2f-tmpWidth);
+		if(cameraPosition.x+cameraWidth/2f-rightMargin > bgRightSide) {
+			cameraPosition.x = bgRightSide - (cameraWidth/2f-rightMargin);
 		}
-		if(cameraPosition.x-cameraWidth/2f+tmpWidth2 < bgLeftSide) {
-			cameraPosition.x = bgLeftSide - (-cameraWidth/2f+tmpWidth2);
+		if(cameraPosition.x-cameraWidth/2f+leftMargin < bgLeftSide) {
+			cameraPosition.x = bgLeftSide - (-cameraWidth/2f+leftMargin);
 		}
 
 		return cameraPosition;
@@ -294,7 +294,7 @@ public class PageZoomController : MonoBehaviour {
 				cameraStartOrthographicSize = Camera.main.orthographicSize;				
 			}
 			
-			float tmpMaxOrthographicSize = appUIComp.getCameraMaxOrthographicSize();
+			float maxOrthographicSize = appUIComp.getCameraMaxOrthographicSize();
 			
 			float touchesDistance = Vector2.Distance(Input.touches[0].position, Input.touches[1].position);
 
@@ -302,8 +302,8 @@ public class PageZoomController : MonoBehaviour {
 			// distance doubles the size.
 			float zoomValue = cameraStartOrthographicSize*(zoomTouchesStartDistance/touchesDistance);
 			
-			if(zoomValue > tmpMaxOrthographicSize) {
-				zoomValue = tmpMaxOrthographicSize;
+			if(zoomValue > maxOrthographicSize) {
+				zoomValue = maxOrthographicSize;
 			}
 			else if(zoomValue < Settings.cameraMinOrthographicSize) {
 				zoomValue = Settings.cameraMinOrthographicSize;
@@ -332,7 +332,7 @@ public class PageZoomController : MonoBehaviour {
 			Camera.main.orthographicSize = zoomValue;
 
 			// At max zoom-out the button offers zoom in again.
-			if(zoomValue >= tmpMaxOrthographicSize) {
+			if(zoomValue >= maxOrthographicSize) {
 				zoomInButton = true;
 			}
 			else {
@@ -382,14 +382,13 @@ public class PageZoomController : MonoBehaviour {
 				float cameraHeight = Camera.main.orthographicSize * 2;
 				float cameraWidth = cameraHeight * ((float)Screen.width/(float)Screen.height);
 			 
-				Vector2 pagePos = Input.touches[0].position;
-				float xOffset = -(pagePos.x - psTouchStartPosition.x);
-				float yOffset = -(pagePos.y - psTouchStartPosition.y);
+				float xOffset = -(touchPos.x - psTouchStartPosition.x);
+				float yOffset = -(touchPos.y - psTouchStartPosition.y);
 								
 				float newCameraWidthOffset = (xOffset / Screen.width) * cameraWidth;
 				float newCameraHeightOffset = (yOffset / Screen.height) * cameraHeight;
 								
-				Vector3 cameraPosition = new Vector3(psCameraStartPosition.x, psCameraStartPosition.y, psCameraStartPosition.z);
+				Vector3 cameraPosition = psCameraStartPosition;
 				
 				cameraPosition.x += newCameraWidthOffset;
 				cameraPosition.y += newCameraHeightOffset;
