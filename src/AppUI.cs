@@ -25,7 +25,7 @@ public class AppUI : MonoBehaviour
     Texture2D[] paletteButtons;
     Texture2D[] paletteSelButtons;
     int selectedPalette = 1;
-    int selectedPalette2 = -1;
+    int pressedPalette = -1;
     Rect[] paletteButtonsPosition;
 
     Texture2D[] uiButtons;
@@ -57,7 +57,7 @@ public class AppUI : MonoBehaviour
     Rect pageRect;
     Rect visPageRect;
 
-    bool tmpVisible = false;
+    bool popupWasVisible = false;
 
     public Vector2 ffTargetPoint;
     Vector2 ffTouchPos = new Vector2(-1, -1);
@@ -67,7 +67,7 @@ public class AppUI : MonoBehaviour
     Color[] colorObjects;
     int selectedColor = 0;
     Rect[] colorButtonsPosition;
-    int selectedColor2 = -1;
+    int pressedColor = -1;
     Color selectedColorObj = Color.black;
 
     [DllImport("UnityLib32")]
@@ -125,7 +125,7 @@ public class AppUI : MonoBehaviour
         // reads colorObjects.
         updateColorButtons();
         selectedColor = 0;
-        selectedColor2 = -1;
+        pressedColor = -1;
         selectedColorObj = colorObjects[0];
 
         uiButtons = new Texture2D[6];
@@ -201,7 +201,7 @@ public class AppUI : MonoBehaviour
                 // Correct resizing of background to keep aspect ratio
                 float backgroundAspect = (float)backgroundTexture.height / (float)backgroundTexture.width;
 
-                appRect.width = (float)Screen.width;
+                appRect.width = Screen.width;
                 appRect.height = (int)(appRect.width * backgroundAspect);
 
                 if (appRect.height > Screen.height)
@@ -240,8 +240,8 @@ public class AppUI : MonoBehaviour
             this.visPageRect = new Rect();
             visPageRect.x = 90;
             visPageRect.y = 90;
-            visPageRect.width = 844;
-            visPageRect.height = 588;
+            visPageRect.width = Settings.pageWidth;
+            visPageRect.height = Settings.pageHeight;
             visPageRect.x = appRect.x + visPageRect.x / backgroundTexture.width * appRect.width;
             visPageRect.y = appRect.y + visPageRect.y / backgroundTexture.height * appRect.height;
             visPageRect.width = visPageRect.width / backgroundTexture.width * appRect.width;
@@ -253,7 +253,7 @@ public class AppUI : MonoBehaviour
 
             Vector3 backgroundScale = backgroundObj.transform.localScale;
             // set vertical resizing (based on height)
-            backgroundScale.z = (float)(Camera.main.orthographicSize * 2) / 10;
+            backgroundScale.z = (Camera.main.orthographicSize * 2) / 10;
             // set horizontal resizing (based on width)
             backgroundScale.x = ((backgroundScale.z / Screen.height) * Screen.width);
             // set fit on page height
@@ -344,18 +344,18 @@ public class AppUI : MonoBehaviour
     {
         if (popupUIComp.isPopupVisible())
         {
-            tmpVisible = true;
+            popupWasVisible = true;
             return;
         }
         // After a popup closes, a finger may still be down from the tap that closed it. Fills stay
         // blocked until every touch is lifted, so that release cannot start a fill.
-        if (tmpVisible)
+        if (popupWasVisible)
         {
             if (Input.touches.Length > 0)
             {
                 return;
             }
-            tmpVisible = false;
+            popupWasVisible = false;
         }
 
         Vector2 ffPos = new Vector2(-1, -1);
@@ -406,14 +406,14 @@ public class AppUI : MonoBehaviour
             // texel 256.
             float scaledScreenHeight = Camera.main.orthographicSize * 2;
             float scaledScreenWidth = scaledScreenHeight * ((float)Screen.width / (float)Screen.height);
-            Vector2 vp = new Vector2();
+            Vector2 worldPos = new Vector2();
 
-            vp.x = (float)(Camera.main.transform.position.x + ((ffPos.x / Screen.width) - 0.5) * scaledScreenWidth);
-            vp.y = (float)(Camera.main.transform.position.y + ((ffPos.y / Screen.height) - 0.5) * scaledScreenHeight);
+            worldPos.x = (float)(Camera.main.transform.position.x + ((ffPos.x / Screen.width) - 0.5) * scaledScreenWidth);
+            worldPos.y = (float)(Camera.main.transform.position.y + ((ffPos.y / Screen.height) - 0.5) * scaledScreenHeight);
             // Note that the unflipped ffPos is used here, since world y and texture y both grow
             // upward. screenPos (top-down) is only used for the rect test.
-            int x = (int)((vp.x / (bgComponent.transform.localScale.x * 10) + 0.5) * tex.width);
-            int y = (int)((vp.y / (bgComponent.transform.localScale.z * 10) + 0.5) * tex.height);
+            int x = (int)((worldPos.x / (bgComponent.transform.localScale.x * 10) + 0.5) * tex.width);
+            int y = (int)((worldPos.y / (bgComponent.transform.localScale.z * 10) + 0.5) * tex.height);
 
             Color pixel = bgComponent.getPixel(x, y);
 
@@ -486,8 +486,8 @@ public class AppUI : MonoBehaviour
             }
         }
 
-        r.x = appRect.x + (((float)r.x) / backgroundTexture.width) * appRect.width;
-        r.y = appRect.y + (((float)r.y) / backgroundTexture.height) * appRect.height;
+        r.x = appRect.x + (r.x / backgroundTexture.width) * appRect.width;
+        r.y = appRect.y + (r.y / backgroundTexture.height) * appRect.height;
         r.width = (r.width / backgroundTexture.width) * appRect.width;
         r.height = (r.height / backgroundTexture.height) * appRect.height;
 
@@ -538,48 +538,44 @@ public class AppUI : MonoBehaviour
 
         // Get mouse events
         Vector2 pos = UtilsUI.getTouchPos();
-        Vector2 ppos = new Vector2(pos.x, pos.y);
-        ppos.y = Screen.height - ppos.y;
-        pos = ppos;
+        pos.y = Screen.height - pos.y;
         // getTouchPos returns -1 coordinates when there is no event. Each point is flipped to GUI
         // (top-left) space for the Rect.Contains tests.
         Vector2 posDown = UtilsUI.getTouchPos("down");
-        Vector2 pposDown = new Vector2(posDown.x, posDown.y);
-        pposDown.y = Screen.height - pposDown.y;
+        posDown.y = Screen.height - posDown.y;
         Vector2 posUp = UtilsUI.getTouchPos("up");
-        Vector2 pposUp = new Vector2(posUp.x, posUp.y);
-        pposUp.y = Screen.height - pposUp.y;
+        posUp.y = Screen.height - posUp.y;
 
         // Palettes
-        Texture2D paletteButton;
+        Texture2D buttonTexture;
         for (int i = 0; i < paletteButtons.Length; i++)
         {
-            if (i == selectedPalette || i == selectedPalette2)
+            if (i == selectedPalette || i == pressedPalette)
             {
-                paletteButton = paletteSelButtons[i];
+                buttonTexture = paletteSelButtons[i];
             }
             else
             {
-                paletteButton = paletteButtons[i];
+                buttonTexture = paletteButtons[i];
             }
 
-            GUI.DrawTexture(paletteButtonsPosition[i], paletteButton);
+            GUI.DrawTexture(paletteButtonsPosition[i], buttonTexture);
 
-            // Palette and colour buttons use press-then-release. selectedPalette2 is the pressed
+            // Palette and colour buttons use press-then-release. pressedPalette holds the pressed
             // button, and the choice is committed only if the release lands on the same button. A
             // popup or a running fill clears any pending press.
             if (mainButtonsDisabled())
             {
-                selectedPalette2 = -1;
+                pressedPalette = -1;
             }
-            else if (paletteButtonsPosition[i].Contains(pposDown))
+            else if (paletteButtonsPosition[i].Contains(posDown))
             {
-                selectedPalette2 = i;
+                pressedPalette = i;
             }
-            else if (paletteButtonsPosition[i].Contains(pposUp) && i == selectedPalette2)
+            else if (paletteButtonsPosition[i].Contains(posUp) && i == pressedPalette)
             {
-                selectedPalette = selectedPalette2;
-                selectedPalette2 = -1;
+                selectedPalette = pressedPalette;
+                pressedPalette = -1;
                 updateColorButtons();
                 soundsContr.onColorButtonSelected();
                 
@@ -589,42 +585,42 @@ public class AppUI : MonoBehaviour
         // why dragging off a button cancels it.
         if (posUp.x != -1 || isCursorOutside())
         {
-            selectedPalette2 = -1;
+            pressedPalette = -1;
         }
 
         // Colors
         for (int i = 0; i < colorButtons.Length; i++)
         {
-            if (i == selectedColor || i == selectedColor2)
+            if (i == selectedColor || i == pressedColor)
             {
-                paletteButton = colorSelButtons[i];
+                buttonTexture = colorSelButtons[i];
             }
             else
             {
-                paletteButton = colorButtons[i];
+                buttonTexture = colorButtons[i];
             }
 
-            GUI.DrawTexture(colorButtonsPosition[i], paletteButton);
+            GUI.DrawTexture(colorButtonsPosition[i], buttonTexture);
 
             if (mainButtonsDisabled())
             {
-                selectedColor2 = -1;
+                pressedColor = -1;
             }
-            else if (colorButtonsPosition[i].Contains(pposDown))
+            else if (colorButtonsPosition[i].Contains(posDown))
             {
-                selectedColor2 = i;
+                pressedColor = i;
             }
-            else if (colorButtonsPosition[i].Contains(pposUp) && i == selectedColor2)
+            else if (colorButtonsPosition[i].Contains(posUp) && i == pressedColor)
             {
-                selectedColor = selectedColor2;
-                selectedColor2 = -1;
+                selectedColor = pressedColor;
+                pressedColor = -1;
                 selectColor(i);
                 soundsContr.onColorButtonSelected();
             }
         }
         if (posUp.x != -1 || isCursorOutside())
         {
-            selectedColor2 = -1;
+            pressedColor = -1;
         }
 
         // Simulate mouse up in the case of keyboard use
@@ -807,24 +803,19 @@ public class AppUI : MonoBehaviour
                 RenderTexture rt = new RenderTexture(width, height, 32);
                 cam.targetTexture = rt;
 
-                int x;
-                int y;
-                int width2;
-                int height2;
+                int x = (int)((visPageRect.x / Screen.width) * width);
+                int y = (int)((visPageRect.y / Screen.height) * height);
+                int captureWidth = (int)((visPageRect.width / Screen.width) * width);
+                int captureHeight = (int)((visPageRect.height / Screen.height) * height);
 
-                x = (int)((visPageRect.x / Screen.width) * width);
-                y = (int)((visPageRect.y / Screen.height) * height);
-                width2 = (int)((visPageRect.width / Screen.width) * width);
-                height2 = (int)((visPageRect.height / Screen.height) * height);
-
-                Texture2D tex = new Texture2D(width2, height2, TextureFormat.ARGB32, false);
+                Texture2D tex = new Texture2D(captureWidth, captureHeight, TextureFormat.ARGB32, false);
                 // The camera must render into rt, and rt must be made active, before ReadPixels.
                 // The camera target and the active render texture are restored before rt is
                 // destroyed.
                 cam.Render();
 
                 RenderTexture.active = rt;
-                tex.ReadPixels(new Rect(x, y, width2, height2), 0, 0);
+                tex.ReadPixels(new Rect(x, y, captureWidth, captureHeight), 0, 0);
 
                 cam.targetTexture = null;
                 RenderTexture.active = null;
@@ -843,8 +834,8 @@ public class AppUI : MonoBehaviour
                 printing.pageNum = currentPageNumber;
                 printing.imageColors = pinnedArray.AddrOfPinnedObject();
                 printing.imageBytesCount = colors.Length;
-                printing.imageWidth = width2;
-                printing.imageHeight = height2;
+                printing.imageWidth = captureWidth;
+                printing.imageHeight = captureHeight;
                 printing.doPrint();
             }
         }
@@ -914,17 +905,17 @@ public class AppUI : MonoBehaviour
         pageNumberTexture = Resources.Load<Texture2D>("PageNumbers/" + pageNumStrFilename);
 
         // Anti aliased page
-        string pageNumStrFilename2 = "p0000";
-        pageNumStrFilename2 = pageNumStrFilename2.Substring(0, (pageNumStrFilename2.Length - pageNumStr.Length));
-        pageNumStrFilename2 = pageNumStrFilename2 + pageNumStr;
+        string pageFilename = "p0000";
+        pageFilename = pageFilename.Substring(0, (pageFilename.Length - pageNumStr.Length));
+        pageFilename = pageFilename + pageNumStr;
         Resources.UnloadAsset(pageAntiAliasedMaterial.mainTexture);
-        pageAntiAliasedMaterial.mainTexture = Resources.Load<Texture2D>("Pages/Anti_aliased/" + pageNumStrFilename2);
+        pageAntiAliasedMaterial.mainTexture = Resources.Load<Texture2D>("Pages/Anti_aliased/" + pageFilename);
 
         if (filledTexture != null)
         {
             Resources.UnloadAsset(filledTexture);
         }
-        filledTexture = Resources.Load<Texture2D>("Pages/Filled/" + pageNumStrFilename2);
+        filledTexture = Resources.Load<Texture2D>("Pages/Filled/" + pageFilename);
         // The filled template's pixels are cached here for the flood fill. The texture must be
         // readable, or GetPixels throws.
         filledTextureColors = filledTexture.GetPixels();
