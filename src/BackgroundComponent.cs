@@ -54,8 +54,8 @@ public class BackgroundComponent : MonoBehaviour {
 			// A fresh texture per switch, so the previous page's texture is never drawn into; the
 			// previous one is destroyed, as nothing else holds it.
 			Destroy(mesh.materials[1].mainTexture);
-			Texture2D standartTexture = new Texture2D(Settings.pageWidth, Settings.pageHeight, TextureFormat.ARGB32, false);
-			mesh.materials[1].mainTexture = standartTexture;
+			Texture2D pictureTexture = new Texture2D(Settings.pageWidth, Settings.pageHeight, TextureFormat.ARGB32, false);
+			mesh.materials[1].mainTexture = pictureTexture;
 
 			string path = getPageDataPath();
 
@@ -74,9 +74,9 @@ public class BackgroundComponent : MonoBehaviour {
 				
 				// The texture size comes from the PNG itself, so the stored width and height are
 				// read only to move past them.
-				standartTexture.LoadImage(encodedPicture);
+				pictureTexture.LoadImage(encodedPicture);
 		
-				pictureColors = standartTexture.GetPixels();
+				pictureColors = pictureTexture.GetPixels();
 		
 				br.Close();
 				fs.Close();
@@ -87,8 +87,8 @@ public class BackgroundComponent : MonoBehaviour {
 				// picture.
 				pictureColors = Settings.getEmptyPageColors();
 
-				standartTexture.SetPixels(pictureColors);
-				standartTexture.Apply(false);
+				pictureTexture.SetPixels(pictureColors);
+				pictureTexture.Apply(false);
 				
 				encodedPicture = null;
 			}			
@@ -122,12 +122,12 @@ public class BackgroundComponent : MonoBehaviour {
 		BinaryWriter bw = new BinaryWriter(fs);
 
 		// Write-out colors
-		Texture2D tmpTexture = mesh.materials[1].mainTexture as Texture2D;
+		Texture2D pictureTexture = mesh.materials[1].mainTexture as Texture2D;
 
-		encodedPicture = tmpTexture.EncodeToPNG();
+		encodedPicture = pictureTexture.EncodeToPNG();
 
-		bw.Write(tmpTexture.width);
-		bw.Write(tmpTexture.height);
+		bw.Write(pictureTexture.width);
+		bw.Write(pictureTexture.height);
 		bw.Write(encodedPicture.Length);
 		bw.Write(encodedPicture);
 
@@ -148,7 +148,7 @@ public class BackgroundComponent : MonoBehaviour {
 	/// </summary>
 	public void onFillAnimationFinished(bool erasing) {
 
-		Texture2D standartTexture = mesh.materials[1].mainTexture as Texture2D;
+		Texture2D pictureTexture = mesh.materials[1].mainTexture as Texture2D;
 
 		if(erasing == true) {
 			pictureColors = Settings.getEmptyPageColors();
@@ -156,8 +156,8 @@ public class BackgroundComponent : MonoBehaviour {
 		
 		// Writes pictureColors to the shown texture before saving, so the saved PNG includes the
 		// fill.
-		standartTexture.SetPixels(pictureColors);
-		standartTexture.Apply(false);
+		pictureTexture.SetPixels(pictureColors);
+		pictureTexture.Apply(false);
 
 		if(erasing == true) {
 			string path = getPageDataPath();
@@ -170,8 +170,8 @@ public class BackgroundComponent : MonoBehaviour {
 	}
 	
 	public Color getPixel(int x, int y) {		
-		Texture2D tmpTexture = mesh.materials[1].mainTexture as Texture2D;
+		Texture2D pictureTexture = mesh.materials[1].mainTexture as Texture2D;
 
-		return tmpTexture.GetPixel(x, y);
+		return pictureTexture.GetPixel(x, y);
 	}
 }
