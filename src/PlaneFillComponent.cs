@@ -27,7 +27,7 @@ public class PlaneFillComponent : MonoBehaviour {
 		soundsContr = soundsObj.GetComponent<SoundsController>();
 	}
 
-	private float timeA;
+	private float fps_starttime;
 	private int frames_counter=0;
 	private float average_fps = 0f;
 	private int frames_skip = 5;
@@ -89,11 +89,11 @@ public class PlaneFillComponent : MonoBehaviour {
 				{
 					frames_skip-=1;
 				} else {
-					if(timeA==0f)
+					if(fps_starttime==0f)
 					{
-						timeA=Time.realtimeSinceStartup;
+						fps_starttime=Time.realtimeSinceStartup;
 					}
-					else if(Time.realtimeSinceStartup-timeA<=fps_checkingtime)
+					else if(Time.realtimeSinceStartup-fps_starttime<=fps_checkingtime)
 					{
 						frames_counter+=1;
 					}

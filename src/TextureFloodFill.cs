@@ -41,27 +41,27 @@ public class TextureFloodFill : MonoBehaviour {
         // The tapped pixel's colour is the one replaced; every page pixel with exactly this RGBA
         // is recoloured, connected to the tap or not.
         Color oldColor = filledTextureColors[mouseX + mouseY * Settings.pageWidth];
-		Vector2 leftBottomCorner = new Vector2(mouseX, mouseY);
-		Vector2 rightTopCorner = new Vector2(mouseX, mouseY);
-		float maxTexSize = 0;
-		Vector2 maxDotPos = new Vector2(mouseX, mouseY);
+		Vector2 tapPos = new Vector2(mouseX, mouseY);
+		Vector2 farthestPos = new Vector2(mouseX, mouseY);
+		float maxDistance = 0;
+		Vector2 pixelPos = new Vector2(mouseX, mouseY);
 		float distance = 0;
 		int index;
 		
 		for(int i = 0; i < Settings.pageHeight; i ++) {
 			index = i * Settings.pageWidth;
-			maxDotPos.y = i;
+			pixelPos.y = i;
 			for(int j = 0; j < Settings.pageWidth; j ++) {
 				Color pixelColor = filledTextureColors[j + index];
 				if(pixelColor.r == oldColor.r && pixelColor.g == oldColor.g && pixelColor.b == oldColor.b && pixelColor.a == oldColor.a) {
-					maxDotPos.x = j;
+					pixelPos.x = j;
 					// The cheap Manhattan test skips the Euclidean distance for points that cannot
 					// beat the current maximum.
-					if(Mathf.Abs(maxDotPos.x - leftBottomCorner.x) + Mathf.Abs(maxDotPos.y - leftBottomCorner.y) > maxTexSize) {
-						distance = Vector2.Distance(maxDotPos, leftBottomCorner);
-						if(distance > maxTexSize) {
-							maxTexSize = distance;
-							rightTopCorner = maxDotPos;
+					if(Mathf.Abs(pixelPos.x - tapPos.x) + Mathf.Abs(pixelPos.y - tapPos.y) > maxDistance) {
+						distance = Vector2.Distance(pixelPos, tapPos);
+						if(distance > maxDistance) {
+							maxDistance = distance;
+							farthestPos = pixelPos;
 						}
 					}
 					backgroundComponent.pictureColors[j + index] = fillColor;
@@ -74,13 +74,13 @@ public class TextureFloodFill : MonoBehaviour {
 		// Both axes are normalised by pageWidth to keep the aspect ratio; e.g. y 294 of 588 gives
 		// 294/844 ≈ 0.348.
 		float y1 = mouseY / (float)Settings.pageHeight * Settings.pageHeight / Settings.pageWidth;
-		Vector2 leftBottom = new Vector2(x1, y1);
-		float x2 = rightTopCorner.x / Settings.pageWidth;
-		float y2 = rightTopCorner.y / Settings.pageHeight * Settings.pageHeight / Settings.pageWidth;
-		Vector2 rightTop = new Vector2(x2, y2);
+		Vector2 tapPoint = new Vector2(x1, y1);
+		float x2 = farthestPos.x / Settings.pageWidth;
+		float y2 = farthestPos.y / Settings.pageHeight * Settings.pageHeight / Settings.pageWidth;
+		Vector2 farthestPoint = new Vector2(x2, y2);
 		// Distance from the tap to the farthest recoloured pixel, in page-width units, sets the
 		// fill texture's scale.
-		float texScale = Vector2.Distance(leftBottom, rightTop);
+		float texScale = Vector2.Distance(tapPoint, farthestPoint);
 		
 		planeFillComponent.setFillTexture(filledTexture, oldColor, fillColor, x1, y1, texScale);
 		
