@@ -393,7 +393,7 @@ public class AppUI : MonoBehaviour
         Texture2D tex = (Texture2D)pageAntiAliasedMaterial.mainTexture;
         // (-1,-1) means "no tap this frame". After the flip, y becomes Screen.height + 1, so the
         // screenPos.x check below is what rejects it.
-        Vector2 screenPos = new Vector2(ffPos.x, ffPos.y);
+        Vector2 screenPos = ffPos;
         // transform point 0 is in lower left corner
         screenPos.y = Screen.height - screenPos.y;
 
@@ -441,8 +441,7 @@ public class AppUI : MonoBehaviour
         {
             if (Input.touches.Length >= i)
             {
-                Vector2 touchPos = Input.touches[i - 1].position;
-                Vector2 screenPos = new Vector2(touchPos.x, touchPos.y);
+                Vector2 screenPos = Input.touches[i - 1].position;
                 // transform point 0 is in lower left corner
                 screenPos.y = Screen.height - screenPos.y;
 

@@ -99,7 +99,7 @@ public class PlaneFillComponent : MonoBehaviour {
 					}
 					else
 					{
-						average_fps=(float)frames_counter/(float)fps_checkingtime;
+						average_fps=frames_counter/fps_checkingtime;
 						Debug.Log("av.fps = " + average_fps.ToString());
 					}
 				}

@@ -102,8 +102,7 @@ public class PopupUI : MonoBehaviour {
 			guiPopupNum = 1;
 		}
 		
-		Vector2 touchPos = UtilsUI.getTouchPos();
-		Vector2 mouse = new Vector2(touchPos.x, touchPos.y);
+		Vector2 mouse = UtilsUI.getTouchPos();
 		// Touch and mouse positions have their origin at bottom-left while GUI rects start
 		// top-left, so y is flipped before any Contains test.
 		mouse.y = Screen.height - mouse.y;

@@ -74,7 +74,7 @@ public class SoundsController : MonoBehaviour {
 		string audioClipName = "splash";
 		// Random.value in [0,1] scaled to [0,33], rounded, plus 1 gives 1..34, within the loaded
 		// splash range.
-		int audioClipNum = (int)(Mathf.Round(Random.value * (splashEndNum - 1)) + 1);
+		int audioClipNum = (int)(Mathf.Round(Random.value * (splashEndNum - splashStartNum)) + splashStartNum);
 		if(audioClipNum < 10) {
 			audioClipName += "0";
 		}
